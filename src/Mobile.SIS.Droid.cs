@@ -10,12 +10,11 @@ using Mobile.SIS.Droid.Entidades.Seguimientos;
 using Android.Util;
 using Android.Content;
 using Android.App;
-using Android.Preferences;
 using Android.Net;
 using Mobile.SIS.Droid.ORM;
 using SQLite;
 
-namespace Mobile.SIS.Droid
+namespace Mobile.SIS.Droid.CALRENO
 {
     public static class SIS_CALRENO
     {
@@ -43,7 +42,7 @@ namespace Mobile.SIS.Droid
             if (isnew)
             {
                 var param = new UsuarioNuevo { User = usuario, Pass = Helper.EncryptIt(password) };
-                var URL = "http://sis.example/Maestros.svc/Login";
+                var URL = URLSERVICES.USUARIO_LOGIN;
                 var newUser = HttpProcess.POST<Usuario, UsuarioNuevo>(URL, param);
                 if (newUser != null)
                 {
@@ -82,7 +81,7 @@ namespace Mobile.SIS.Droid
         public static string NuevoUsuario(UsuarioNuevo nuevo)
         {
             var param = nuevo;
-            string url = "http://sis.example/Maestros.svc/NuevoUsuario";
+            string url = URLSERVICES.USUARIO_NUEVO;
             url = url.Replace(" ", "+");
             try
             {
@@ -99,7 +98,7 @@ namespace Mobile.SIS.Droid
         {
             var user = AppReferences.GetReferencia("usuario") as Usuario;
 
-            string url = "http://sis.example/Sugerencias.svc/CerrarSugerencia/" + user.TokenSession;
+            string url = URLSERVICES.SUGERENCIAS_CERRAR + "/" + user.TokenSession;
             url = url.Replace(" ", "+");
 
             try
@@ -116,7 +115,7 @@ namespace Mobile.SIS.Droid
 
         public static string RecuperarUsuario(string nuevo)
         {
-            string url = "http://sis.example/Maestros.svc/RecuperarUsuario";
+            string url = URLSERVICES.USUARIO_RECUPERAR;
             url = url.Replace(" ", "+");
             try
             {
@@ -133,7 +132,7 @@ namespace Mobile.SIS.Droid
         {
             var user = AppReferences.GetReferencia("usuario") as Usuario;
 
-            string url = "http://sis.example/Maestros.svc/CambiarPass/" + user.TokenSession;
+            string url = URLSERVICES.USUARIO_CAMBIARPASS + "/" + user.TokenSession;
             url = url.Replace(" ", "+");
             try
             {
@@ -151,7 +150,7 @@ namespace Mobile.SIS.Droid
         {
             var user = AppReferences.GetReferencia("usuario") as Usuario;
 
-            string url = "http://sis.example/Maestros.svc/CambiarNombre/" + user.TokenSession;
+            string url = URLSERVICES.USUARIO_CAMBIARNOMBRE + "/" + user.TokenSession;
             url = url.Replace(" ", "+");
             try
             {
@@ -173,7 +172,7 @@ namespace Mobile.SIS.Droid
 
             var user = AppReferences.GetReferencia("usuario");
 
-            string url = "http://sis.example/Maestros.svc/Roles";
+            string url = URLSERVICES.MAESTRO_ROLES;
             try
             {
                 result = HttpProcess.GET<Rol>(url);
@@ -239,7 +238,7 @@ namespace Mobile.SIS.Droid
 
             var user = AppReferences.GetReferencia("usuario");
 
-            string url = "http://sis.example/Maestros.svc/Sectores" + "/"
+            string url = URLSERVICES.MAESTRO_SECTORES + "/"
                 + idEntidad + "/" + idCentro;
             try
             {
@@ -306,7 +305,7 @@ namespace Mobile.SIS.Droid
 
             var user = AppReferences.GetReferencia("usuario");
 
-            string url = "http://sis.example/Maestros.svc/Entidades";
+            string url = URLSERVICES.MAESTRO_ENTIDADES;
             try
             {
                 result = HttpProcess.GET<Entidad>(url);
@@ -373,7 +372,7 @@ namespace Mobile.SIS.Droid
 
             var user = AppReferences.GetReferencia("usuario");
 
-            string url = "http://sis.example/Maestros.svc/Centros";
+            string url = URLSERVICES.MAESTRO_CENTROS;
             try
             {
                 result = HttpProcess.GET<Centro>(url);
@@ -453,7 +452,7 @@ namespace Mobile.SIS.Droid
 
             var user = AppReferences.GetReferencia("usuario");
 
-            string url = "http://sis.example/Maestros.svc/Categorias";
+            string url = URLSERVICES.MAESTRO_CATEGORIAS;
             try
             {
                 result = HttpProcess.GET<Categoria>(url);
@@ -474,7 +473,7 @@ namespace Mobile.SIS.Droid
 
             var user = AppReferences.GetReferencia("usuario") as Usuario;
 
-            string url = "http://sis.example/Sugerencias.svc/Sugerencias" +
+            string url = URLSERVICES.SUGERENCIAS +
                 "/" + user.TokenSession + "/" + Estado;
             try
             {
@@ -493,7 +492,7 @@ namespace Mobile.SIS.Droid
         {
             var user = AppReferences.GetReferencia("usuario") as Usuario;
             var param = sugNuevo;
-            string url = "http://sis.example/Sugerencias.svc/NuevaSugerencia/" + user.TokenSession;
+            string url = URLSERVICES.SUGERENCIAS_NEW + "/" + user.TokenSession;
 
             try
             {
@@ -517,7 +516,7 @@ namespace Mobile.SIS.Droid
 
             var user = AppReferences.GetReferencia("usuario") as Usuario;
 
-            string url = "http://sis.example/Sugerencias.svc/SugerenciasDet" + "/" +
+            string url = URLSERVICES.SUGERENCIAS_DET + "/" +
                 user.TokenSession + "/" + IdSugerencia;
             try
             {
@@ -536,7 +535,7 @@ namespace Mobile.SIS.Droid
 
             var user = AppReferences.GetReferencia("usuario") as Usuario;
 
-            string url = "http://sis.example/Sugerencias.svc/SugerenciasDetAdjuntos" + "/" +
+            string url = URLSERVICES.SUGERENCIAS_DET_ADJ + "/" +
                 user.TokenSession + "/" + IdSugerencia + "/" + IdSugerenciaDet;
             try
             {
@@ -552,7 +551,7 @@ namespace Mobile.SIS.Droid
         {
             var user = AppReferences.GetReferencia("usuario") as Usuario;
             var param = sugNuevoComentario;
-            string url = "http://sis.example/Sugerencias.svc/NuevoComentario/" + user.TokenSession;
+            string url = URLSERVICES.SUGERENCIAS_ADD + "/" + user.TokenSession;
 
             try
             {
@@ -573,7 +572,7 @@ namespace Mobile.SIS.Droid
         {
             var user = AppReferences.GetReferencia("usuario") as Usuario;
             var param = trans;
-            string url = "http://sis.example/Sugerencias.svc/Transferencia/" + user.TokenSession;
+            string url = URLSERVICES.SUGERENCIAS_TRANSFERIR + "/" + user.TokenSession;
 
             try
             {
@@ -637,7 +636,7 @@ namespace Mobile.SIS.Droid
 
 
             string url = string.Format("{0}/{1}/{2}/{3}/{4}/{5}",
-                                                "http://sis.example/Sugerencias/UploadAdjunto",
+                                                URLSERVICES.SUGERENCIAS_ADJUNTO,
                                                                 user.TokenSession, aux1[0], aux1[1],
                                                                     adjunto.IdSugerencia, adjunto.IdSugerenciaDet);
 

@@ -11,7 +11,6 @@ using Android.Util;
 
 using Mobile.SIS.Droid.Entidades;
 using Mobile.SIS.Droid.CALRENO;
-using Mobile.SIS.Droid.Interfaces;
 using Mobile.SIS.Droid.Referencias;
 
 using Newtonsoft.Json;

@@ -8,7 +8,6 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 
-using Mobile.SIS.Droid.Interfaces;
 using Mobile.SIS.Droid.Entidades;
 using Mobile.SIS.Droid.Adapters;
 using Mobile.SIS.Droid.Seguimientos;
@@ -17,7 +16,6 @@ using Mobile.SIS.Droid;
 
 using Newtonsoft.Json;
 using Android.Support.V7.App;
-using Android.Support.V4.Widget;
 
 namespace Mobile.SIS.Droid
 {

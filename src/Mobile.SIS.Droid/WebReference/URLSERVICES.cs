@@ -5,32 +5,33 @@ namespace Mobile.SIS.Droid.WebReference
     /// </summary>
     public static class URLSERVICES
     {
+        public static string SERVIDOR => System.Environment.GetEnvironmentVariable("SIS_SERVIDOR") ?? "https://suggestions-api.example";
 
         #region Usuarios
-        public const string USUARIO_LOGIN = "https://suggestions-api.example/Maestros.svc/Login";
-        public const string USUARIO_NUEVO = "https://suggestions-api.example/Maestros.svc/NuevoUsuario";
-        public const string USUARIO_RECUPERAR = "https://suggestions-api.example/Maestros.svc/RecuperarUsuario";
-        public const string USUARIO_CAMBIARPASS = "https://suggestions-api.example/Maestros.svc/CambiarPass";
-        public const string USUARIO_CAMBIARNOMBRE = "https://suggestions-api.example/Maestros.svc/CambiarNombre";
+        public static string USUARIO_LOGIN => SERVIDOR + "/Maestros.svc/Login";
+        public static string USUARIO_NUEVO => SERVIDOR + "/Maestros.svc/NuevoUsuario";
+        public static string USUARIO_RECUPERAR => SERVIDOR + "/Maestros.svc/RecuperarUsuario";
+        public static string USUARIO_CAMBIARPASS => SERVIDOR + "/Maestros.svc/CambiarPass";
+        public static string USUARIO_CAMBIARNOMBRE => SERVIDOR + "/Maestros.svc/CambiarNombre";
         #endregion
 
         #region Maestros
-        public const string MAESTRO_ROLES = "https://suggestions-api.example/Maestros.svc/Roles";
-        public const string MAESTRO_SECTORES = "https://suggestions-api.example/Maestros.svc/Sectores";
-        public const string MAESTRO_ENTIDADES = "https://suggestions-api.example/Maestros.svc/Entidades";
-        public const string MAESTRO_CENTROS = "https://suggestions-api.example/Maestros.svc/Centros";
-        public const string MAESTRO_CATEGORIAS = "https://suggestions-api.example/Maestros.svc/Categorias";
+        public static string MAESTRO_ROLES => SERVIDOR + "/Maestros.svc/Roles";
+        public static string MAESTRO_SECTORES => SERVIDOR + "/Maestros.svc/Sectores";
+        public static string MAESTRO_ENTIDADES => SERVIDOR + "/Maestros.svc/Entidades";
+        public static string MAESTRO_CENTROS => SERVIDOR + "/Maestros.svc/Centros";
+        public static string MAESTRO_CATEGORIAS => SERVIDOR + "/Maestros.svc/Categorias";
         #endregion
 
         #region Sugerencias
-        public const string SUGERENCIAS = "https://suggestions-api.example/Sugerencias.svc/Sugerencias";
-        public const string SUGERENCIAS_DET = "https://suggestions-api.example/Sugerencias.svc/SugerenciasDet";
-        public const string SUGERENCIAS_NEW = "https://suggestions-api.example/Sugerencias.svc/NuevaSugerencia";
-        public const string SUGERENCIAS_ADD = "https://suggestions-api.example/Sugerencias.svc/NuevoComentario";
-        public const string SUGERENCIAS_TRANSFERIR = "https://suggestions-api.example/Sugerencias.svc/Transferencia";
-        public const string SUGERENCIAS_ADJUNTO = "https://suggestions-api.example/Sugerencias/UploadAdjunto";
-        public const string SUGERENCIAS_CERRAR = "https://suggestions-api.example/Sugerencias.svc/CerrarSugerencia";
-        public const string SUGERENCIAS_DET_ADJ = "https://suggestions-api.example/Sugerencias.svc/SugerenciasDetAdjuntos";
+        public static string SUGERENCIAS => SERVIDOR + "/Sugerencias.svc/Sugerencias";
+        public static string SUGERENCIAS_DET => SERVIDOR + "/Sugerencias.svc/SugerenciasDet";
+        public static string SUGERENCIAS_NEW => SERVIDOR + "/Sugerencias.svc/NuevaSugerencia";
+        public static string SUGERENCIAS_ADD => SERVIDOR + "/Sugerencias.svc/NuevoComentario";
+        public static string SUGERENCIAS_TRANSFERIR => SERVIDOR + "/Sugerencias.svc/Transferencia";
+        public static string SUGERENCIAS_ADJUNTO => SERVIDOR + "/Sugerencias/UploadAdjunto";
+        public static string SUGERENCIAS_CERRAR => SERVIDOR + "/Sugerencias.svc/CerrarSugerencia";
+        public static string SUGERENCIAS_DET_ADJ => SERVIDOR + "/Sugerencias.svc/SugerenciasDetAdjuntos";
         #endregion
     }
 }

@@ -10,8 +10,6 @@ using Android.Webkit;
 using Android.Widget;
 using Mobile.SIS.Droid.Referencias;
 using Android.Support.V4.App;
-using Android.Support.Design.Widget;
-using Android.Support.V4.View;
 
 using Android.Graphics;
 using Android.Support.V7.Widget;

@@ -5,7 +5,6 @@ using Android.Content;
 using Android.OS;
 using Android.Runtime;
 using Android.Util;
-using Android.Support.V4.Content;
 using Android.Support.V4.App;
 
 namespace Mobile.SIS.Droid.Servicio

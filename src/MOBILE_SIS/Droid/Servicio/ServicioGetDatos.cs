@@ -3,7 +3,6 @@ using Android.Content;
 using Android.OS;
 using Android.Runtime;
 using Android.Util;
-using Android.Support.V4.Content;
 using Android.Support.V4.App;
 using System.Collections.Generic;
 
@@ -12,8 +11,6 @@ using Mobile.SIS.Droid.Entidades.Seguimientos;
 using System.Timers;
 
 
-using Java.Net;
-using Javax.Net.Ssl;
 using Mobile.SIS.Droid.Entidades;
 using Mobile.SIS.Droid.ORM;
 

@@ -46,6 +46,40 @@ namespace Mobile.SIS.Droid.WebReference
 
         }
 
+        public static string POST<T>(string URL, T param)
+        {
+            return Enviar(URL, "application/json", System.Text.Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(param)));
+        }
 
+        public static TResult POST<TResult, TParam>(string URL, TParam param)
+        {
+            string responseString = POST<TParam>(URL, param);
+            return string.IsNullOrEmpty(responseString) ? default(TResult) : JsonConvert.DeserializeObject<TResult>(responseString);
+        }
+
+        public static string PostFileUpload(string URL, byte[] archivo)
+        {
+            return Enviar(URL, "application/octet-stream", archivo);
+        }
+
+        private static string Enviar(string URL, string contentType, byte[] body)
+        {
+            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(new Uri(URL));
+            request.ContentType = contentType;
+            request.Method = "POST";
+
+            using (Stream requestStream = request.GetRequestStream())
+            {
+                requestStream.Write(body, 0, body.Length);
+            }
+
+            using (WebResponse response = request.GetResponse())
+            {
+                using (Stream dataStream = response.GetResponseStream())
+                {
+                    return new StreamReader(dataStream).ReadToEnd();
+                }
+            }
+        }
     } 
 }

@@ -181,8 +181,8 @@ namespace SisServer
                 "GET Maestros.svc/Categorias 2" => () => J(Categorias),
                 "GET Maestros.svc/Sectores 4" => () => J(Sectores.Where(v => (s[2] == "none" || v.IdEntidad == N(s[2])) && (s[3] == "none" || v.IdCentro == N(s[3])))),
                 "GET Sugerencias.svc/Sugerencias 4" => () => J(Sugerencias.Where(g => Igual(g.Estado, s[3]) && Ver(u, g.IdSugerencia) != null)
-                        .OrderBy(g => g.FechaCreacion).ThenBy(g => g.IdSugerencia).Select(Vista)),
-                "GET Sugerencias.svc/SugerenciasDet 4" => () => J(Ver(u, N(s[3]))?.Comentarios.Select(c => new Sugerencia_Det
+                        .OrderByDescending(g => g.IdSugerencia).Select(Vista)),
+                "GET Sugerencias.svc/SugerenciasDet 4" => () => J(Ver(u, N(s[3]))?.Comentarios.AsEnumerable().Reverse().Select(c => new Sugerencia_Det
                     {
                         IdSugerencia = N(s[3]), IdSugerenciaDet = c.IdSugerenciaDet, Comentario = c.Texto,
                         NombreUsuario = Usuarios.FirstOrDefault(v => v.IdUsuario == c.IdUsuario)?.Nombre,

@@ -21,10 +21,7 @@ namespace Mobile.SIS.Droid.Tests
 
         public Entorno()
         {
-            var libre = new TcpListener(IPAddress.Loopback, 0);
-            libre.Start();
-            int puerto = ((IPEndPoint)libre.LocalEndpoint).Port;
-            libre.Stop();
+            int puerto = PuertoLibre();
             Environment.SetEnvironmentVariable("SIS_SERVIDOR", "http://127.0.0.1:" + puerto);
             Device.Root = Path.Combine(Path.GetTempPath(), "sis-tests-" + Guid.NewGuid().ToString("N"));
             Servidor = new servidor::SisServer.Servidor("http://127.0.0.1:" + puerto + "/");
@@ -33,6 +30,15 @@ namespace Mobile.SIS.Droid.Tests
         }
 
         public void Dispose() => Servidor.Detener();
+
+        public static int PuertoLibre()
+        {
+            var libre = new TcpListener(IPAddress.Loopback, 0);
+            libre.Start();
+            int puerto = ((IPEndPoint)libre.LocalEndpoint).Port;
+            libre.Stop();
+            return puerto;
+        }
     }
 
     [CollectionDefinition("SIS")]
@@ -85,7 +91,9 @@ namespace Mobile.SIS.Droid.Tests
         {
             DBRepository.GetInstance.Execute("UPDATE Usuario SET PreserveLogin = 'NO'");
             Device.Start(typeof(LoginActivity));
+            var login = Device.Current;
             Run("type txt_usuario " + user, "type txt_password " + pass, "click btnIngresar");
+            Esperar(() => login.IsFinishing);
             return Esperar("[SugerenciasActivity]");
         }
 

@@ -21,26 +21,26 @@ namespace Mobile.SIS.Droid.Tests
         [Fact]
         public void Lista_MuestraLasDelSectorPorEstado_YSuMenuAbreLasPantallas()
         {
-            var creador = NuevoUsuario(1, 1, 1);
-            var sector = NuevoUsuario(1, 1, 2);
+            var creador = NuevoUsuario(1, 2, 3);
+            var sector = NuevoUsuario(1, 2, 4);
             var vacio = NuevoUsuario(2, 4, 8);
             Ingresar(creador);
-            int id = Crear("Para el sector dos", 1, 2);
+            int id = Crear("Para otro sector", 2, 4);
 
-            Assert.Contains(": " + id + " | Para el sector dos | Nombre " + creador + " - " + creador + "@sis.test", Run("menu action_abiertas"));
+            Assert.Contains(": " + id + " | Para otro sector | Nombre " + creador + " - " + creador + "@sis.test", Run("menu action_abiertas"));
             var pantalla = Ingresar(sector);
             Assert.Contains("[SugerenciasActivity] Sugerencias ABIERTA", pantalla);
-            Assert.Contains(": " + id + " | Para el sector dos", pantalla);
+            Assert.Contains(": " + id + " | Para otro sector", pantalla);
 
             pantalla = Run("menu action_cerradas");
             Assert.Contains("toast: No hay sugerencias en estado CERRADA\n[SugerenciasActivity] Sugerencias CERRADA", pantalla);
-            Assert.DoesNotContain("Para el sector dos", pantalla);
+            Assert.DoesNotContain("Para otro sector", pantalla);
             Assert.Contains("[SugerenciasNewActivity]", Run("menu action_nueva"));
             Assert.Contains("[UsuarioActivity]", Run("back", "menu action_usuario"));
 
-            pantalla = Run("back", "show");
-            Assert.Contains("Sugerencias ABIERTA", pantalla);
-            pantalla = Run("tap list_Sugerencias " + Fila(pantalla, "Para el sector dos"));
+            pantalla = Run("back", "menu action_abiertas");
+            Assert.Contains("[SugerenciasActivity] Sugerencias ABIERTA", pantalla);
+            pantalla = Run("tap list_Sugerencias " + Fila(pantalla, "Para otro sector"));
             Assert.Contains("[SugerenciasDetContentActivity]", pantalla);
             Assert.Equal(id, ((Sugerencia)AppReferences.GetReferencia("sugerencia")).IdSugerencia);
 

@@ -128,7 +128,7 @@ namespace Mobile.SIS.Droid.Seguimientos
             }
 
             var sugerencia = AppReferences.GetReferencia("sugerencia") as Sugerencia;
-            var actual = SIS_CALRENO.GetSugerenciasWeB("ABIERTA").Concat(SIS_CALRENO.GetSugerenciasWeB("CERRADA"))
+            var actual = new[] { "ABIERTA", "CERRADA" }.SelectMany(SIS_CALRENO.GetSugerenciasWeB)
                 .Where(w => w.IdSugerencia == sugerencia.IdSugerencia).FirstOrDefault();
             if (actual != null)
             {

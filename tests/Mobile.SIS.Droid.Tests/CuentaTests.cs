@@ -15,8 +15,7 @@ namespace Mobile.SIS.Droid.Tests
         [Fact]
         public void Inicio_MuestraElLoginYArrancaLaSincronizacion_ODirectoALaListaSiHayUsuarioGuardado()
         {
-            DBRepository.GetInstance.Execute("UPDATE Usuario SET PreserveLogin = 'NO'");
-            var pantalla = Device.Start(typeof(LoginActivity));
+            var pantalla = Iniciar();
 
             Assert.StartsWith("[LoginActivity] SIS Dorlebex", pantalla);
             foreach (var vista in new[] { "txt_usuario EditText", "txt_password EditText", "btnIngresar Button", "btnRegistrar Button", "btnrecuperar Button", "pbrCargando ProgressBar hidden" })
@@ -48,8 +47,7 @@ namespace Mobile.SIS.Droid.Tests
         public void Login_ConContraseñaIncorrecta_AvisaYVuelveAHabilitarElFormulario()
         {
             var user = NuevoUsuario();
-            DBRepository.GetInstance.Execute("UPDATE Usuario SET PreserveLogin = 'NO'");
-            Device.Start(typeof(LoginActivity));
+            Iniciar();
             Run("type txt_usuario " + user, "type txt_password otra", "click btnIngresar");
 
             var pantalla = Esperar("toast: Nombre de Usuario o Contraseña incorrectos");
@@ -63,8 +61,7 @@ namespace Mobile.SIS.Droid.Tests
         {
             var user = NuevoUsuario();
             Ingresar(user);
-            DBRepository.GetInstance.Execute("UPDATE Usuario SET PreserveLogin = 'NO'");
-            Device.Start(typeof(LoginActivity));
+            Iniciar();
             Run("offline", "type txt_usuario " + user, "type txt_password cualquiera", "click btnIngresar");
             Esperar("[SugerenciasActivity]");
             Assert.Equal(user, ((Usuario)AppReferences.GetReferencia("usuario")).UserName);
@@ -76,8 +73,7 @@ namespace Mobile.SIS.Droid.Tests
         [Fact]
         public void Registro_CargaEntidadesCentrosYSectores_YCreaElUsuario()
         {
-            DBRepository.GetInstance.Execute("UPDATE Usuario SET PreserveLogin = 'NO'");
-            Device.Start(typeof(LoginActivity));
+            Iniciar();
             var pantalla = Run("click btnRegistrar");
             Assert.Contains("ddl_Entidad Spinner [*Municipalidad de San Martín* | Cooperativa Los Andes]", pantalla);
             Assert.Contains("ddl_Centro Spinner [*Centro Norte* | Centro Sur]", pantalla);
@@ -102,8 +98,7 @@ namespace Mobile.SIS.Droid.Tests
         public void Olvido_EnviaElMailYCierra_OMuestraLaRespuestaDelServidor()
         {
             var user = NuevoUsuario();
-            DBRepository.GetInstance.Execute("UPDATE Usuario SET PreserveLogin = 'NO'");
-            Device.Start(typeof(LoginActivity));
+            Iniciar();
 
             var pantalla = Run("click btnrecuperar", "type txt_Email nadie@sis.test", "click btn_Recuperar");
             Assert.Contains("toast: \"Ningún usuario tiene ese email\"\n[OlvidoActivity]", pantalla);

@@ -86,11 +86,17 @@ namespace Mobile.SIS.Droid.Tests
             return user;
         }
 
-        // The app from its start, logged in as that user (no other user kept logged in).
-        protected static string Ingresar(string user, string pass = "clave")
+        // The app from its start with no user kept logged in: the login screen.
+        protected static string Iniciar()
         {
             DBRepository.GetInstance.Execute("UPDATE Usuario SET PreserveLogin = 'NO'");
-            Device.Start(typeof(LoginActivity));
+            return Device.Start(typeof(LoginActivity));
+        }
+
+        // The app from its start, logged in as that user.
+        protected static string Ingresar(string user, string pass = "clave")
+        {
+            Iniciar();
             var login = Device.Current;
             Run("type txt_usuario " + user, "type txt_password " + pass, "click btnIngresar");
             Esperar(() => login.IsFinishing);

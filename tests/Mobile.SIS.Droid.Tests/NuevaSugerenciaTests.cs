@@ -46,17 +46,20 @@ namespace Mobile.SIS.Droid.Tests
             Assert.Contains("imagen2 ImageView 100x50", pantalla);
 
             Registrar("Con dos fotos");
-            int id = SIS_CALRENO_Id("Con dos fotos");
-            var cola = DBRepository.GetInstance.Table<SugerenciaAdjunto>().Where(a => a.IdSugerencia == id).ToList().OrderBy(a => a.Posicion).ToList();
+            int id = IdDe("Con dos fotos");
+            var cola = Encolados(id).OrderBy(a => a.Posicion).ToList();
             int idDet = Servidor.Sugerencias.Single(s => s.IdSugerencia == id).Comentarios[0].IdSugerenciaDet;
             Assert.Equal(new[] { (id, idDet, 0), (id, idDet, 1) }, cola.Select(a => (a.IdSugerencia, a.IdSugerenciaDet, a.Posicion)));
             Assert.EndsWith(".jpg", cola[0].PathFile);
             Assert.EndsWith("galeria.png", cola[1].PathFile);
             Assert.True(Device.Services.ContainsKey(typeof(ServicioEnviarRespuesta)));
-            Esperar(() => !DBRepository.GetInstance.Table<SugerenciaAdjunto>().Where(a => a.IdSugerencia == id).ToList().Any(), 20);
+            Esperar(() => Encolados(id).Count == 0, 20);
         }
 
-        static int SIS_CALRENO_Id(string asunto)
+        static System.Collections.Generic.List<SugerenciaAdjunto> Encolados(int idSugerencia)
+            => DBRepository.GetInstance.Table<SugerenciaAdjunto>().Where(a => a.IdSugerencia == idSugerencia).ToList();
+
+        static int IdDe(string asunto)
         {
             lock (Servidor.Cerrojo) return Servidor.Sugerencias.Single(s => s.Asunto == asunto).IdSugerencia;
         }
@@ -96,9 +99,9 @@ namespace Mobile.SIS.Droid.Tests
             AbrirNueva();
             Run("menu action_adjunto", "pick " + Imagen("subida.png", 64, 48));
             Registrar("Con foto subida");
-            int id = SIS_CALRENO_Id("Con foto subida");
+            int id = IdDe("Con foto subida");
 
-            Esperar(() => !DBRepository.GetInstance.Table<SugerenciaAdjunto>().Where(a => a.IdSugerencia == id).ToList().Any(), 20);
+            Esperar(() => Encolados(id).Count == 0, 20);
             lock (Servidor.Cerrojo)
             {
                 var adjunto = Servidor.Sugerencias.Single(s => s.IdSugerencia == id).Comentarios[0].Adjuntos.Single();

@@ -31,6 +31,7 @@ namespace Mobile.SIS.Droid.Tests
         {
             var otro = NuevoUsuario();
             Ingresar(otro);
+            Esperar(() => !Device.Services.ContainsKey(typeof(ServicioEnviarRespuesta)));
             var user = NuevoUsuario();
             Ingresar(user);
 

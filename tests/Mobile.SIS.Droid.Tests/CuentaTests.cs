@@ -15,6 +15,7 @@ namespace Mobile.SIS.Droid.Tests
         [Fact]
         public void Inicio_MuestraElLoginYArrancaLaSincronizacion_ODirectoALaListaSiHayUsuarioGuardado()
         {
+            Esperar(() => !Device.Services.ContainsKey(typeof(ServicioGetDatos)));
             var pantalla = Iniciar();
 
             Assert.StartsWith("[LoginActivity] SIS Dorlebex", pantalla);

@@ -142,6 +142,7 @@ namespace SisServer
                     if (Vacio(b.Email)) return J("Falta el email");
                     if (Usuarios.Any(v => Igual(v.UserName, b.User))) return J("Ese nombre de usuario ya está en uso");
                     if (Usuarios.Any(v => Igual(v.Email, b.Email))) return J("Ese email ya está registrado");
+                    if (!Sectores.Any(v => v.IdSector == b.IdSector && v.IdEntidad == b.IdEntidad && v.IdCentro == b.IdCentro)) return J("El sector no pertenece al centro elegido");
                     var n = new Usuario
                     {
                         IdUsuario = Usuarios.Select(v => v.IdUsuario).DefaultIfEmpty().Max() + 1, UserName = b.User, Nombre = b.Nombre,

@@ -84,11 +84,11 @@ namespace Mobile.SIS.Droid.Tests
             pantalla = Run("select ddl_Entidad 1");
             Assert.Contains("ddl_Centro Spinner [*Sede Mendoza* | Sede San Juan]", pantalla);
 
-            Run("type txt_Usuario registro1", "type txt_Password clave", "type txt_Nombre Rita Registro", "type txt_Email rita@sis.test", "type txt_DNI 9", "select ddl_Centro 1", "select ddl_Sector 3");
+            Run("type txt_Usuario registro1", "type txt_Password clave", "type txt_Nombre Rita Registro", "type txt_Email rita@sis.test", "type txt_DNI 9", "select ddl_Centro 1", "select ddl_Sector 7");
             pantalla = Run("click btn_Registrar");
             Assert.StartsWith("toast: \"Usuario creado\"\n[LoginActivity]", pantalla);
             var creado = Servidor.Usuarios.Single(u => u.UserName == "registro1");
-            Assert.Equal((2, 4, 4), (creado.IdEntidad, creado.IdCentro, creado.IdSector));
+            Assert.Equal((2, 4, 8), (creado.IdEntidad, creado.IdCentro, creado.IdSector));
 
             pantalla = Run("click btnRegistrar", "type txt_Usuario registro1", "type txt_Password clave", "type txt_Nombre Otra", "type txt_Email otra@sis.test", "click btn_Registrar");
             Assert.Contains("toast: \"Ese nombre de usuario ya está en uso\"\n[RegistroActivity]", pantalla);

@@ -27,12 +27,14 @@ namespace Mobile.SIS.Droid.CALRENO
             var activeConnection = ((ConnectivityManager)Android.App.Application.Context.GetSystemService(Context.ConnectivityService)).ActiveNetworkInfo;
             bool IsOnline = (activeConnection != null) && activeConnection.IsConnected;
             // check if user is already saved in the db and offline
+            var pass = Helper.EncryptIt(password);
             if (result.Count() > 0 && !IsOnline)
             {
                 if (result.Where(w => w.UserName == usuario).Count() > 0)
                 {
                     isnew = false;
-                    user = result.Where(w => w.UserName == usuario).FirstOrDefault();
+                    user = result.Where(w => w.UserName == usuario && w.Pass == pass).FirstOrDefault();
+                    if (user == null) return null;
                     user.PreserveLogin = "SI";
                     db.InsertOrReplace(user);
 
@@ -41,12 +43,13 @@ namespace Mobile.SIS.Droid.CALRENO
 
             if (isnew)
             {
-                var param = new UsuarioNuevo { User = usuario, Pass = Helper.EncryptIt(password) };
+                var param = new UsuarioNuevo { User = usuario, Pass = pass };
                 var URL = URLSERVICES.USUARIO_LOGIN;
                 var newUser = HttpProcess.POST<Usuario, UsuarioNuevo>(URL, param);
                 if (newUser != null)
                 {
                     newUser.PreserveLogin = "SI";
+                    newUser.Pass = pass;
                     db.InsertOrReplace(newUser);
                     user = newUser;
                 }

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using Android.Content;
-using Android.Database;
 using Android.OS;
 using Android.Views;
 
@@ -35,8 +34,6 @@ public class Activity : Context
     public void RunOnUiThread(Action action) { lock (Device.Ui) action(); }
     public void StartActivityForResult(Intent intent, int requestCode) => Device.ForResult(this, intent, requestCode);
     public void Finish() => Device.Finish(this);
-    public ICursor ManagedQuery(Android.Net.Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder)
-        => ContentResolver.Query(uri, projection, selection, selectionArgs, sortOrder);
 }
 
 public abstract class Service : Context

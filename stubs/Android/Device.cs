@@ -21,7 +21,7 @@ namespace Android.App;
 public static class Device
 {
     public static string Root = Path.Combine(Path.GetTempPath(), "sis-device");
-    public static bool Online = true;
+    public static bool Online = true, CameraApp = true;
     public static readonly Dictionary<Type, Service> Services = new();
     internal static readonly object Ui = new();
     internal static readonly List<Activity> Stack = new();
@@ -45,7 +45,7 @@ public static class Device
     public static string Start(Type activity) => Guard(() =>
     {
         app = activity.Assembly;
-        Stack.Clear(); Toasts.Clear(); Dialog = null; pending = null; requester = null; Online = true;
+        Stack.Clear(); Toasts.Clear(); Dialog = null; pending = null; requester = null; Online = CameraApp = true;
         // HOME = the app's private folder, where SpecialFolder.Personal (the XDG documents folder) points too
         string data = Directory.CreateDirectory(Path.Combine(Root, "data")).FullName, cfg = Directory.CreateDirectory(Path.Combine(Root, "config")).FullName;
         File.WriteAllText(Path.Combine(cfg, "user-dirs.dirs"), $"XDG_DOCUMENTS_DIR=\"{data}\"\n");

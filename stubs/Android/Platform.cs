@@ -15,7 +15,7 @@ namespace Android.Content.PM
     public class PackageManager
     {
         public IList<ResolveInfo> QueryIntentActivities(Intent intent, PackageInfoFlags flags)
-            => intent.Action == MediaStore.ActionImageCapture ? new List<ResolveInfo> { new ResolveInfo() } : new List<ResolveInfo>();
+            => intent.Action == MediaStore.ActionImageCapture && Device.CameraApp ? new List<ResolveInfo> { new ResolveInfo() } : new List<ResolveInfo>();
     }
 }
 

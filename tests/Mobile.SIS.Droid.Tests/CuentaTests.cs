@@ -1,3 +1,4 @@
+extern alias servidor;
 using System.Linq;
 using Android.App;
 using Mobile.SIS.Droid.CALRENO;
@@ -59,12 +60,14 @@ namespace Mobile.SIS.Droid.Tests
         }
 
         [Fact]
-        public void Login_SinConexion_IngresaConElUsuarioGuardadoSinPreguntarAlServidor()
+        public void Login_SinConexion_IngresaConElUsuarioYLaContraseñaGuardadosSinPreguntarAlServidor()
         {
             var user = NuevoUsuario();
             Ingresar(user);
             Iniciar();
             Run("offline", "type txt_usuario " + user, "type txt_password cualquiera", "click btnIngresar");
+            Esperar("toast: Nombre de Usuario o Contraseña incorrectos");
+            Run("type txt_password clave", "click btnIngresar");
             Esperar("[SugerenciasActivity]");
             Assert.Equal(user, ((Usuario)AppReferences.GetReferencia("usuario")).UserName);
 
@@ -85,15 +88,21 @@ namespace Mobile.SIS.Droid.Tests
             Assert.Contains("ddl_Centro Spinner [*Sede Mendoza* | Sede San Juan]", pantalla);
 
             Run("type txt_Usuario registro1", "type txt_Password clave", "type txt_Nombre Rita Registro", "type txt_Email rita@sis.test", "type txt_DNI 9", "select ddl_Centro 1", "select ddl_Sector 7");
-            pantalla = Run("click btn_Registrar");
-            Assert.StartsWith("toast: \"Usuario creado\"\n[LoginActivity]", pantalla);
+            ConElServidorOcupado("click btn_Registrar", "btn_Registrar Button \"Registrar\" hidden");
+            Esperar("toast: \"Usuario creado\"");
+            Esperar("[LoginActivity]");
             var creado = Servidor.Usuarios.Single(u => u.UserName == "registro1");
             Assert.Equal((2, 4, 8), (creado.IdEntidad, creado.IdCentro, creado.IdSector));
 
-            pantalla = Run("click btnRegistrar", "type txt_Usuario registro1", "type txt_Password clave", "type txt_Nombre Otra", "type txt_Email otra@sis.test", "click btn_Registrar");
-            Assert.Contains("toast: \"Ese nombre de usuario ya está en uso\"\n[RegistroActivity]", pantalla);
-            Assert.Contains("btn_Registrar Button \"Registrar\"\n", pantalla);
-            Assert.DoesNotContain("disabled", pantalla);
+            Run("click btnRegistrar", "type txt_Usuario registro1", "type txt_Password clave", "type txt_Nombre Otra", "type txt_Email otra@sis.test", "click btn_Registrar");
+            Assert.Contains("[RegistroActivity]", Esperar("toast: \"Ese nombre de usuario ya está en uso\""));
+            Assert.DoesNotContain("disabled", Esperar("btn_Registrar Button \"Registrar\"\n"));
+
+            // An entidad with no centros: nothing is selected in ddl_Centro, and the server says why not
+            lock (Servidor.Cerrojo) Servidor.Entidades.Add(new servidor::Mobile.SIS.Droid.Entidades.Entidad { IdEntidad = 3, Nombre = "Sin centros" });
+            Run("back", "click btnRegistrar", "select ddl_Entidad 2", "type txt_Usuario registro2", "type txt_Password clave", "type txt_Nombre Sin Centro", "type txt_Email sc@sis.test", "click btn_Registrar");
+            lock (Servidor.Cerrojo) Servidor.Entidades.RemoveAt(2);
+            Assert.Contains("[RegistroActivity]", Esperar("toast: \"El sector no pertenece al centro elegido\""));
         }
 
         [Fact]
@@ -102,11 +111,14 @@ namespace Mobile.SIS.Droid.Tests
             var user = NuevoUsuario();
             Iniciar();
 
-            var pantalla = Run("click btnrecuperar", "type txt_Email nadie@sis.test", "click btn_Recuperar");
-            Assert.Contains("toast: \"Ningún usuario tiene ese email\"\n[OlvidoActivity]", pantalla);
+            Run("click btnrecuperar", "type txt_Email nadie@sis.test");
+            ConElServidorOcupado("click btn_Recuperar", "btn_Recuperar Button \"Recuperar\" hidden");
+            Assert.Contains("[OlvidoActivity]", Esperar("toast: \"Ningún usuario tiene ese email\""));
 
-            pantalla = Run("type txt_Email " + user + "@sis.test", "click btn_Recuperar");
-            Assert.StartsWith("toast: Se envió un Email con sus datos.\n[LoginActivity]", pantalla);
+            Esperar("btn_Recuperar Button \"Recuperar\"\n");
+            Run("type txt_Email " + user + "@sis.test", "click btn_Recuperar");
+            Esperar("toast: Se envió un Email con sus datos.");
+            Esperar("[LoginActivity]");
             var mail = Servidor.Outbox.Last();
             Assert.Contains(user, mail);
             var nueva = mail.Split('\n').Single(l => l.StartsWith("Nueva contraseña: ")).Substring(18).Trim();
@@ -127,19 +139,21 @@ namespace Mobile.SIS.Droid.Tests
             Assert.Contains("lbl_Sector TextView \"Sistemas\"", pantalla);
             Assert.Contains("lbl_Email TextView \"" + user + "@sis.test\"", pantalla);
 
-            pantalla = Run("type txt_Nombre Nuevo Nombre", "click btn_Guardar");
-            Assert.Contains("toast: Su nombre fue actualizado.\n", pantalla);
-            Assert.Contains("[SugerenciasActivity]", pantalla);
+            Run("type txt_Nombre Nuevo Nombre");
+            ConElServidorOcupado("click btn_Guardar", "btn_Guardar Button \"Guardar\" hidden");
+            Esperar("toast: Su nombre fue actualizado.");
+            Esperar("[SugerenciasActivity]");
             Assert.Equal("Nuevo Nombre", Servidor.Usuarios.Single(u => u.UserName == user).Nombre);
             Assert.Equal("Nuevo Nombre", DBRepository.GetInstance.Table<Usuario>().Single(u => u.UserName == user).Nombre);
 
-            pantalla = Run("menu action_usuario", "type txt_Pass nueva1", "type txt_NuevaPass nueva2", "click btn_Cambiar");
-            Assert.Contains("toast: Las contraseñas no coinciden.\n[UsuarioActivity]", pantalla);
+            Run("menu action_usuario", "type txt_Pass nueva1", "type txt_NuevaPass nueva2", "click btn_Cambiar");
+            Esperar("toast: Las contraseñas no coinciden.\n[UsuarioActivity]");
             Assert.NotNull(SIS_CALRENO.getUsuario(user, "clave"));
 
-            pantalla = Run("back", "menu action_usuario", "type txt_Pass nueva1", "type txt_NuevaPass nueva1", "click btn_Cambiar");
-            Assert.Contains("toast: Su contraseña fue actualizada.\n", pantalla);
-            Assert.Contains("[SugerenciasActivity]", pantalla);
+            Run("back", "menu action_usuario", "type txt_Pass nueva1", "type txt_NuevaPass nueva1");
+            ConElServidorOcupado("click btn_Cambiar", "btn_Cambiar Button \"Cambiar\" hidden");
+            Esperar("toast: Su contraseña fue actualizada.");
+            Esperar("[SugerenciasActivity]");
             Assert.Null(SIS_CALRENO.getUsuario(user, "clave"));
             Assert.NotNull(SIS_CALRENO.getUsuario(user, "nueva1"));
         }

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Threading.Tasks;
 using Android.App;
 using Mobile.SIS.Droid.CALRENO;
 using Mobile.SIS.Droid.Entidades;
@@ -66,6 +67,17 @@ namespace Mobile.SIS.Droid.Tests
                 if ((pantalla = Device.Run("show")).Contains(texto)) return pantalla;
             Assert.Fail("\"" + texto + "\" no apareció en:\n" + pantalla);
             return pantalla;
+        }
+
+        // Runs the command while the server holds its answers: the screen comes back at once and shows the
+        // app waiting only if the app calls the server off the UI thread; the answers go on afterwards.
+        protected static string ConElServidorOcupado(string comando, string esperando)
+        {
+            lock (Servidor.Cerrojo)
+            {
+                Assert.True(Task.Run(() => Run(comando)).Wait(5000), comando + ": la interfaz esperó al servidor");
+                return Esperar(esperando);
+            }
         }
 
         protected static void Esperar(Func<bool> condicion, int segundos = 15)

@@ -75,7 +75,10 @@ namespace Mobile.SIS.Droid.Tests
             pantalla = Run("back");
             Assert.Contains("dialog: Cancelar Nuevo Registro", pantalla);
             Assert.Contains("[SugerenciasActivity]", Run("dialog yes"));
-            Assert.Contains("[SugerenciasActivity]", Run("menu action_nueva", "back"));
+            Device.CameraApp = false;
+            Assert.Contains("lbl_Sector TextView \"Administración\"", Run("menu action_nueva"));
+            Assert.Contains("[SugerenciasActivity]", Run("back"));
+            Device.CameraApp = true;
         }
 
         [Fact]
@@ -108,9 +111,16 @@ namespace Mobile.SIS.Droid.Tests
                 Assert.Equal(("subida", "png", 33), (adjunto.Nombre, adjunto.Extension, adjunto.Datos.Length));
             }
 
-            var pantalla = Run("tap list_Sugerencias " + Fila(Run("menu action_abiertas"), "Con foto subida"), "tap list_SugerenciasDetHome 0");
-            Assert.Contains("[SugerenciaDetAdjuntoActivity]", pantalla);
-            Assert.Contains("    0: <img src=\"data:image/png;base64,", pantalla);
+            Run("tap list_Sugerencias " + Fila(Run("menu action_abiertas"), "Con foto subida"), "tap list_SugerenciasDetHome 0");
+            Assert.Contains("[SugerenciaDetAdjuntoActivity]", Esperar("    0: <img src=\"data:image/png;base64,"));
+
+            // One the server refuses stays queued, and the service ends
+            Esperar(() => !Device.Services.ContainsKey(typeof(ServicioEnviarRespuesta)));
+            DBRepository.GetInstance.Insert(new SugerenciaAdjunto(id + 1000, 1, Imagen("rechazada.png", 8, 8), 0));
+            Application.Context.StartService(new Android.Content.Intent(Application.Context, typeof(ServicioEnviarRespuesta)));
+            Esperar(() => !Device.Services.ContainsKey(typeof(ServicioEnviarRespuesta)));
+            Assert.Single(Encolados(id + 1000));
+            DBRepository.GetInstance.Execute("DELETE FROM SugerenciaAdjunto");
         }
     }
 }

@@ -35,6 +35,13 @@ namespace Mobile.SIS.Droid.Tests
             Assert.NotNull(SIS_CALRENO.GetRol(1));
             Assert.Equal(new[] { "Compras", "Atención al Público" }, SIS_CALRENO.GetSectores().Select(s => s.NombreSector));
             Esperar(() => !Device.Services.ContainsKey(typeof(ServicioGetDatos)));
+
+            var servicio = new ServicioGetDatos();
+            var progreso = new System.Collections.Generic.List<decimal>();
+            servicio.OnCreate();
+            servicio.OnUpdateProgreso += p => progreso.Add(p);
+            servicio.Tarea();
+            Assert.Equal(100m, progreso.Last());
         }
 
         [Fact]
@@ -103,10 +110,10 @@ namespace Mobile.SIS.Droid.Tests
         public void BaseDeDatos_SeRehaceSiLaVersionDifiereOFalta_YDestoyDBLaVacia()
         {
             var db = DBRepository.GetInstance;
-            Assert.Equal(new[] { "IdUsuario", "UserName", "Nombre", "Email", "IdEntidad", "IdCentro", "IdSector", "IdRol", "TokenSession", "PreserveLogin" },
+            Assert.Equal(new[] { "IdUsuario", "UserName", "Nombre", "Email", "IdEntidad", "IdCentro", "IdSector", "IdRol", "TokenSession", "PreserveLogin", "Pass" },
                 db.GetTableInfo("Usuario").Select(c => c.Name));
 
-            foreach (var version in new[] { "3", null })
+            foreach (var version in new[] { "4", null })
             {
                 DBRepository.GetInstance.InsertOrReplace(new Usuario { IdUsuario = 999, UserName = "viejo", Nombre = "", Email = "", TokenSession = "" });
                 DBRepository.GetInstance.DeleteAll<VersionDB>();
@@ -115,7 +122,7 @@ namespace Mobile.SIS.Droid.Tests
 
                 new RepositorioNuevo();
                 Assert.Empty(DBRepository.GetInstance.Table<Usuario>().ToList());
-                Assert.Equal("4", DBRepository.GetInstance.Table<VersionDB>().Single().Version);
+                Assert.Equal("5", DBRepository.GetInstance.Table<VersionDB>().Single().Version);
             }
 
             DBRepository.GetInstance.InsertOrReplace(new Usuario { IdUsuario = 999, UserName = "viejo", Nombre = "", Email = "", TokenSession = "" });

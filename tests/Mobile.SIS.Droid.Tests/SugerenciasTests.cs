@@ -98,15 +98,14 @@ namespace Mobile.SIS.Droid.Tests
             Assert.Contains("success", SIS_CALRENO.SendUploadAdjunto(new SugerenciaAdjunto(id, idDet, Imagen("foto.png", 10, 10), 0)));
 
             Abrir("Con adjunto");
-            var pantalla = Run("tap list_SugerenciasDetHome 0");
-            Assert.Contains("[SugerenciaDetAdjuntoActivity] Ver Adjuntos", pantalla);
-            Assert.Contains("    0: <img src=\"data:image/png;base64,", pantalla);
+            ConElServidorOcupado("tap list_SugerenciasDetHome 0", "[SugerenciaDetAdjuntoActivity] Ver Adjuntos");
+            var pantalla = Esperar("    0: <img src=\"data:image/png;base64,");
             Assert.DoesNotContain("    1: ", pantalla);
 
             Run("back");
             SIS_CALRENO.SendSugerenciaComentario(new Sugerencia_Det { IdSugerencia = id, Comentario = "Sin fotos" });
-            pantalla = Run("up", "tap list_Sugerencias " + Fila(Run("show"), "Con adjunto"), "tap list_SugerenciasDetHome 0");
-            Assert.Contains("toast: No hay comentarios en el registro \n[SugerenciaDetAdjuntoActivity]", pantalla);
+            Run("up", "tap list_Sugerencias " + Fila(Run("show"), "Con adjunto"), "tap list_SugerenciasDetHome 0");
+            Esperar("toast: No hay comentarios en el registro \n[SugerenciaDetAdjuntoActivity]");
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading;
 
 using Android.App;
 using Android.Content;
@@ -62,7 +63,7 @@ namespace Mobile.SIS.Droid
         /// <param name="e"></param>
         void Btn_Registrar_Click(object sender, EventArgs e)
         {
-            this.Ingresar();
+            new Thread(Ingresar).Start();
         }
 
         /// <summary>

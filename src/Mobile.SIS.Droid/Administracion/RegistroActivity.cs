@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 
 using Android.App;
 using Android.Content;
@@ -106,7 +107,7 @@ namespace Mobile.SIS.Droid
         /// <param name="e"></param>
         void Btn_Registrar_Click(object sender, EventArgs e)
         {
-            this.Ingresar();
+            new Thread(Ingresar).Start();
         }
 
         /// <summary>
@@ -164,7 +165,7 @@ namespace Mobile.SIS.Droid
             });
                         
             Entidades.Entidad entidad = Entidades[ddl_Entidad.SelectedItemPosition];
-            Entidades.Centro centro = Centros[ddl_Centro.SelectedItemPosition];
+            Entidades.Centro centro = Centros.ElementAtOrDefault(ddl_Centro.SelectedItemPosition) ?? new Entidades.Centro();
             Entidades.Sector sector = Sectores[ddl_Sector.SelectedItemPosition];
 
             UsuarioNuevo usuarioNuevo = new UsuarioNuevo()

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading;
 
 using Android.App;
 using Android.Content;
@@ -65,12 +66,12 @@ namespace Mobile.SIS.Droid
             lbl_Sector = this.FindViewById<TextView>(Resource.Id.lbl_Sector);
             lbl_Email = this.FindViewById<TextView>(Resource.Id.lbl_Email);
             btn_Guardar = this.FindViewById<Button>(Resource.Id.btn_Guardar);
-            btn_Guardar.Click += Btn_Guardar_Click;
+            btn_Guardar.Click += (s, e) => new Thread(() => Btn_Guardar_Click(s, e)).Start();
 
             txt_Pass = this.FindViewById<EditText>(Resource.Id.txt_Pass);
             txt_NuevaPass = this.FindViewById<EditText>(Resource.Id.txt_NuevaPass);
             btn_Cambiar = this.FindViewById<Button>(Resource.Id.btn_Cambiar);
-            btn_Cambiar.Click += Btn_Cambiar_Click;
+            btn_Cambiar.Click += (s, e) => new Thread(() => Btn_Cambiar_Click(s, e)).Start();
 
             //LOADING
             pgrs_Loading = this.FindViewById<ProgressBar>(Resource.Id.pgrs_Loading);
@@ -172,7 +173,7 @@ namespace Mobile.SIS.Droid
             }
             else
             {
-                Toast.MakeText(this, "Las contraseñas no coinciden.", ToastLength.Long).Show();
+                RunOnUiThread(() => Toast.MakeText(this, "Las contraseñas no coinciden.", ToastLength.Long).Show());
             }
         }
 

@@ -15,5 +15,6 @@ namespace Mobile.SIS.Droid.Entidades
         public int IdRol { get; set; }
         public string TokenSession { get; set; }
         public string PreserveLogin { get; set; }
+        public string Pass { get; set; }
     }
 }

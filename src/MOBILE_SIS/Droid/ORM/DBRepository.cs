@@ -47,7 +47,7 @@ namespace Mobile.SIS.Droid.ORM
 
         private static SQLite.SQLiteConnection db;
         static string dbPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "sis.db3");
-        private static string VERSION = "4";
+        private static string VERSION = "5";
 
 
         public static SQLite.SQLiteConnection GetInstance

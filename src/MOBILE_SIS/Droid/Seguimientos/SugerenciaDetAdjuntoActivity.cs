@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 
 using Android.App;
 using Android.Content;
@@ -75,7 +76,7 @@ namespace Mobile.SIS.Droid.Seguimientos
         protected override void OnResume()
         {
             base.OnResume();
-            CargarAdjuntos();
+            new Thread(CargarAdjuntos).Start();
         }
 
 
@@ -95,11 +96,11 @@ namespace Mobile.SIS.Droid.Seguimientos
 
 
 
-            items.Clear();
+            RunOnUiThread(() => adapter.UpdateItems(new List<string>()));
             items = SIS_CALRENO.GetSugerenciasDetAdjWeB(IdSugerencia, IdSugerenciaDet);
             if (items.Count() == 0)
             {
-                Toast.MakeText(this, "No hay comentarios en el registro ", ToastLength.Short).Show();
+                RunOnUiThread(() => Toast.MakeText(this, "No hay comentarios en el registro ", ToastLength.Short).Show());
                 return;
             }
 
@@ -108,7 +109,7 @@ namespace Mobile.SIS.Droid.Seguimientos
 
 
 
-            adapter.UpdateItems(items);
+            RunOnUiThread(() => adapter.UpdateItems(items));
         }
 
     }

@@ -71,6 +71,7 @@ namespace Mobile.SIS.Droid.Servicio
 
                 while (sugerenciaadjunto.Count > 0)
                 {
+                    int enviados = 0;
 
                     foreach (var sugerenciadjunto in sugerenciaadjunto)
                     {
@@ -83,7 +84,7 @@ namespace Mobile.SIS.Droid.Servicio
                                 Envio = SIS_CALRENO.SendUploadAdjunto(sugerenciadjunto);
 
                             if (Envio.Contains("success") || string.IsNullOrEmpty(sugerenciadjunto.PathFile))
-                                conn.Execute("DELETE FROM SugerenciaAdjunto  WHERE  IdSugerenciaDet=?  AND IdSugerencia=?  AND Posicion=? ", sugerenciadjunto.IdSugerenciaDet, sugerenciadjunto.IdSugerencia, sugerenciadjunto.Posicion);
+                                enviados += conn.Execute("DELETE FROM SugerenciaAdjunto  WHERE  IdSugerenciaDet=?  AND IdSugerencia=?  AND Posicion=? ", sugerenciadjunto.IdSugerenciaDet, sugerenciadjunto.IdSugerencia, sugerenciadjunto.Posicion);
                         }
                         catch (Exception ex)
                         {
@@ -91,6 +92,10 @@ namespace Mobile.SIS.Droid.Servicio
                         }
 
                     }
+
+                    // Lo que no se pudo enviar queda en la cola hasta el próximo inicio del servicio
+                    if (enviados == 0)
+                        break;
 
                     sugerenciaadjunto = conn.Table<Mobile.SIS.Droid.Entidades.Seguimientos.SugerenciaAdjunto>().ToList();
 

@@ -38,7 +38,7 @@ namespace Mobile.SIS.Droid.Servicio
         private void AddProgreso(decimal Progreso)
         {
             ProgresoTotal += Progreso;
-            OnUpdateProgreso(ProgresoTotal);
+            OnUpdateProgreso?.Invoke(ProgresoTotal);
         }
 
         private void SetProgresoTotal(decimal Progreso)
@@ -49,7 +49,7 @@ namespace Mobile.SIS.Droid.Servicio
         public override void Tarea()
         {
             ProgresoTotal = 0;
-            decimal progreso = 50;
+            decimal progreso = 25;
             try
             {
 
@@ -66,9 +66,9 @@ namespace Mobile.SIS.Droid.Servicio
 
 
 }
-            catch
+            catch (System.Exception ex)
             {
-
+                System.Console.WriteLine(ex.Message);
             }
 
 
@@ -105,6 +105,7 @@ namespace Mobile.SIS.Droid.Servicio
                         actualizados++;
                     else
                         errores++;
+                    AddProgreso(sumaProgreso);
 
 
                    
@@ -145,6 +146,7 @@ namespace Mobile.SIS.Droid.Servicio
                         actualizados++;
                     else
                         errores++;
+                    AddProgreso(sumaProgreso);
 
 
                 }
@@ -187,6 +189,7 @@ namespace Mobile.SIS.Droid.Servicio
                         actualizados++;
                     else
                         errores++;
+                    AddProgreso(sumaProgreso);
 
 
                 }
@@ -229,6 +232,7 @@ namespace Mobile.SIS.Droid.Servicio
                         actualizados++;
                     else
                         errores++;
+                    AddProgreso(sumaProgreso);
 
 
                 }

@@ -79,9 +79,9 @@ namespace Mobile.SIS.Droid.Seguimientos
             if (IsThereAnAppToTakePictures())
             {
                 CreateDirectoryForPictures();
-                IncializarToolbar();
-                Inicializar();
             }
+            IncializarToolbar();
+            Inicializar();
         }
 
         #region ADJUNTOS
@@ -428,7 +428,7 @@ namespace Mobile.SIS.Droid.Seguimientos
             string path = null;
 
             string selection = Android.Provider.MediaStore.Images.Media.InterfaceConsts.Id + " =? ";
-            using (var cursor = ManagedQuery(Android.Provider.MediaStore.Images.Media.ExternalContentUri, null, selection, new string[] { doc_id }, null))
+            using (var cursor = ContentResolver.Query(Android.Provider.MediaStore.Images.Media.ExternalContentUri, null, selection, new string[] { doc_id }, null))
             {
                 if (cursor == null) return path;
                 var columnIndex = cursor.GetColumnIndexOrThrow(Android.Provider.MediaStore.Images.Media.InterfaceConsts.Data);

@@ -78,7 +78,6 @@ namespace Mobile.SIS.Droid.Tests
             Device.CameraApp = false;
             Assert.Contains("lbl_Sector TextView \"Administración\"", Run("menu action_nueva"));
             Assert.Contains("[SugerenciasActivity]", Run("back"));
-            Device.CameraApp = true;
         }
 
         [Fact]

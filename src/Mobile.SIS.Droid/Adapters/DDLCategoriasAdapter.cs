@@ -33,7 +33,7 @@ namespace Mobile.SIS.Droid.Adapters
 
         public override Categoria this[int index] => this.items[index];
 
-        public override long GetItemId(int position) => Convert.ToInt64(position);
+        public override long GetItemId(int position) => position;
 
         public override View GetView(int position, View convertView, ViewGroup parent)
         {

@@ -29,7 +29,7 @@ namespace Mobile.SIS.Droid.Adapters
 
         public override Entidad this[int index] => this.items[index];
 
-        public override long GetItemId(int position) => Convert.ToInt64(position);
+        public override long GetItemId(int position) => position;
 
         public override View GetView(int position, View convertView, ViewGroup parent)
         {

@@ -28,7 +28,7 @@ namespace Mobile.SIS.Droid.Seguimientos
 
         public override Sugerencia this[int index] => items[index];
 
-        public override long GetItemId(int position) => Convert.ToInt64(position);
+        public override long GetItemId(int position) => position;
 
         public override View GetView(int position, View convertView, ViewGroup parent)
         {

@@ -51,7 +51,7 @@ namespace Mobile.SIS.Droid.Seguimientos
 
         public override long GetItemId(int position)
         {
-            return Convert.ToInt64(position);
+            return position;
         }
 
         public override View GetView(int position, View convertView, ViewGroup parent)

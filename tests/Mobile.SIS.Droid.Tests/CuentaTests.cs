@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Mobile.SIS.Droid.Tests
 {
-    // Jobs 1 to 5: start, login, registro, olvido, usuario.
+    // Start, login, registro, olvido, usuario.
     public class CuentaTests : Prueba
     {
         [Fact]

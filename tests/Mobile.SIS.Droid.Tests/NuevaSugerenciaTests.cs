@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Mobile.SIS.Droid.Tests
 {
-    // Jobs 12 and 13: a new suggestion with pictures, and their upload in the background.
+    // A new suggestion with pictures, and their upload in the background.
     public class NuevaSugerenciaTests : Prueba
     {
         static string AbrirNueva(int idSector = 1)

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Mobile.SIS.Droid.Tests
 {
-    // Jobs 14 to 16: the masters sync, binding a service, the local database.
+    // The masters sync, binding a service, the local database.
     public class ServiciosTests : Prueba
     {
         class RepositorioNuevo : DBRepository { }

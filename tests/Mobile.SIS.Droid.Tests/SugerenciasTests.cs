@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Mobile.SIS.Droid.Tests
 {
-    // Jobs 6 to 11: the list by estado, the detail, attachments, comment, transfer and close.
+    // The list by estado, the detail, attachments, comment, transfer and close.
     public class SugerenciasTests : Prueba
     {
         static string Abrir(string asunto)

@@ -95,7 +95,7 @@ namespace Mobile.SIS.Droid.Servicio
             try
             {
 
-                decimal sumaProgreso =decimal.One* ProgresoMax / total;
+                decimal sumaProgreso = ProgresoMax / total;
 
                 foreach (Mobile.SIS.Droid.Entidades.Entidad Entidad in Entidades)
                 {
@@ -136,7 +136,7 @@ namespace Mobile.SIS.Droid.Servicio
             try
             {
 
-                decimal sumaProgreso = decimal.One * ProgresoMax / total;
+                decimal sumaProgreso = ProgresoMax / total;
 
                 foreach (Mobile.SIS.Droid.Entidades.Centro Centro in Centros)
                 {
@@ -178,7 +178,7 @@ namespace Mobile.SIS.Droid.Servicio
             try
             {
 
-                decimal sumaProgreso = decimal.One * ProgresoMax / total;
+                decimal sumaProgreso = ProgresoMax / total;
 
                 foreach (Mobile.SIS.Droid.Entidades.Rol Rol in Roles)
                 {
@@ -221,7 +221,7 @@ namespace Mobile.SIS.Droid.Servicio
             try
             {
 
-                decimal sumaProgreso = decimal.One * ProgresoMax / total;
+                decimal sumaProgreso = ProgresoMax / total;
 
                 foreach (Mobile.SIS.Droid.Entidades.Sector Sector in Sectores)
                 {

@@ -49,7 +49,7 @@ namespace Mobile.SIS.Droid
             //GENERAL
             txt_Email = this.FindViewById<EditText>(Resource.Id.txt_Email);
             btn_Recuperar = this.FindViewById<Button>(Resource.Id.btn_Recuperar);
-            btn_Recuperar.Click += Btn_Registrar_Click;
+            btn_Recuperar.Click += Btn_Recuperar_Click;
 
             //LOADING
             pgrs_Loading = this.FindViewById<ProgressBar>(Resource.Id.pgrs_Loading);
@@ -61,7 +61,7 @@ namespace Mobile.SIS.Droid
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        void Btn_Registrar_Click(object sender, EventArgs e)
+        void Btn_Recuperar_Click(object sender, EventArgs e)
         {
             new Thread(Ingresar).Start();
         }

@@ -320,13 +320,13 @@ namespace Mobile.SIS.Droid.CALRENO
             return result;
         }
 
-        public static bool SetEntidad(Entidad rol)
+        public static bool SetEntidad(Entidad entidad)
         {
             var db = DBRepository.GetInstance;
 
             try
             {
-                db.InsertOrReplace(rol);
+                db.InsertOrReplace(entidad);
                 return true;
             }
             catch (Exception ex)
@@ -387,13 +387,13 @@ namespace Mobile.SIS.Droid.CALRENO
             return result;
         }
 
-        public static bool SetCentro(Centro rol)
+        public static bool SetCentro(Centro centro)
         {
             var db = DBRepository.GetInstance;
 
             try
             {
-                db.InsertOrReplace(rol);
+                db.InsertOrReplace(centro);
                 return true;
             }
             catch (Exception ex)
@@ -613,39 +613,39 @@ namespace Mobile.SIS.Droid.CALRENO
 
             //Obtengo Bytes
             Android.Net.Uri imageUri = Android.Net.Uri.Parse(adjunto.PathFile);
-            byte[] byteArray1;
+            byte[] byteArray;
 
-            string[] aux1;
+            string[] partesNombre;
             string nombreArchivo;
 
             using (FileStream sourceStream = File.OpenRead(imageUri.Path))
             {
                 sourceStream.Seek(0, SeekOrigin.Begin);
-                byteArray1 = new byte[sourceStream.Length];
+                byteArray = new byte[sourceStream.Length];
 
                 int count = 0;
 
                 while (count < sourceStream.Length)
                 {
-                    byteArray1[count++] = Convert.ToByte(sourceStream.ReadByte());
+                    byteArray[count++] = Convert.ToByte(sourceStream.ReadByte());
                 }
 
                 //nombre de archivo
-                var auxIamgen = sourceStream.Name.Split('/');
-                var originalName = auxIamgen[auxIamgen.Length - 1];
-                aux1 = originalName.Split('.');
+                var partesRuta = sourceStream.Name.Split('/');
+                var originalName = partesRuta[partesRuta.Length - 1];
+                partesNombre = originalName.Split('.');
 
             }
 
 
             string url = string.Format("{0}/{1}/{2}/{3}/{4}/{5}",
                                                 URLSERVICES.SUGERENCIAS_ADJUNTO,
-                                                                user.TokenSession, aux1[0], aux1[1],
+                                                                user.TokenSession, partesNombre[0], partesNombre[1],
                                                                     adjunto.IdSugerencia, adjunto.IdSugerenciaDet);
 
             try
             {
-                var result = HttpProcess.PostFileUpload(url, byteArray1);
+                var result = HttpProcess.PostFileUpload(url, byteArray);
                 return result;
             }
             catch (Exception ex)

@@ -353,17 +353,17 @@ namespace Mobile.SIS.Droid.Seguimientos
             {
                 //Se cargan los adjuntos en fondo
                 var id = respuesta.Split(':')[1].Trim().Split('-');
-                var x = Convert.ToInt32(id[0].Replace("\"", "").Trim());
-                var y = Convert.ToInt32(id[id.Length - 1].Replace("\"", "").Trim());
+                var idSugerencia = Convert.ToInt32(id[0].Replace("\"", "").Trim());
+                var idSugerenciaDet = Convert.ToInt32(id[id.Length - 1].Replace("\"", "").Trim());
                 try
                 {
                     List<SugerenciaAdjunto> adjuntos = new List<SugerenciaAdjunto>();
 
-                    int size = 0;
+                    int posicion = 0;
                     foreach (var adj in this.Adjuntos)
                     {
-                        SugerenciaAdjunto attch = new SugerenciaAdjunto(x, y, adj.FullPath, size);
-                        size++;
+                        SugerenciaAdjunto attch = new SugerenciaAdjunto(idSugerencia, idSugerenciaDet, adj.FullPath, posicion);
+                        posicion++;
                         adjuntos.Add(attch);
                     }
 
@@ -449,9 +449,9 @@ namespace Mobile.SIS.Droid.Seguimientos
                 Adjuntos.Remove(file);
                 return;
             }
-            else if ((int)resultCode == -1)
+            else if (resultCode == Result.Ok)
             {
-                if (this.Accion != "" && this.Accion != "")
+                if (this.Accion != "")
                 {
                     int ScaleWidth = 1024;
                     int ScaleHeight = 768;
@@ -496,10 +496,10 @@ namespace Mobile.SIS.Droid.Seguimientos
                     {
                         imagen = imagen4;
                     }
-                    int height1 = imagen.Width;
-                    int width1 = imagen.Width;
+                    int height = imagen.Width;
+                    int width = imagen.Width;
 
-                    Bitmap bitmap = BitmapHelpers.LoadAndResizeBitmap(file.FullPath, width1, height1);
+                    Bitmap bitmap = BitmapHelpers.LoadAndResizeBitmap(file.FullPath, width, height);
                     imagen.SetImageBitmap(bitmap);
                     imagen.Visibility = ViewStates.Visible;
                                        

@@ -35,8 +35,8 @@ namespace Mobile.SIS.Droid
 
             InicializarUI();
 
-            var serv1 = new Intent(this, typeof(ServicioGetDatos));
-            this.StartService(serv1);
+            var servicio = new Intent(this, typeof(ServicioGetDatos));
+            this.StartService(servicio);
 
             CargarUltimoUsuario();
         }
@@ -125,8 +125,8 @@ namespace Mobile.SIS.Droid
         {
             AppReferences.SetReferencia("usuario", user);
 
-            var serv1 = new Intent(this, typeof(ServicioEnviarRespuesta));
-            this.StartService(serv1);
+            var servicio = new Intent(this, typeof(ServicioEnviarRespuesta));
+            this.StartService(servicio);
 
             var intent = new Intent(this, typeof(Seguimientos.SugerenciasActivity));
 
